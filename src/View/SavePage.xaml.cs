@@ -3,14 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using System.Windows.Media.Imaging;
 using System.IO.IsolatedStorage;
 using System.IO;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Threading;
 using Microsoft.Xna.Framework.Input.Touch;
 
 
@@ -58,7 +56,7 @@ namespace SketchPad
         {
             if (saveImageFileName.Text.Length == 0 || ((fileNameExtensionOK() == true) && (saveImageFileName.Text.Length == 4)))
             {
-                MessageBox.Show(AppResources.SaveImageFilenameMissing);
+                MessageBox.Show(SketchPad.SaveImageFilenameMissing);
                 return;
             }
 

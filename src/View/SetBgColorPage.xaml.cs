@@ -4,12 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Threading;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
-using System.Windows.Resources;
-using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Coding4Fun.Phone.Controls;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -82,7 +79,7 @@ namespace SketchPad
 
                     if (captureEnd < TimeSpan.FromSeconds(1))
                     {
-                        System.Windows.MessageBox.Show(AppResources.ZuneRunningText, AppResources.ZuneRunningTitle, MessageBoxButton.OK);
+                        System.Windows.MessageBox.Show(SketchPad.ZuneRunningText, SketchPad.ZuneRunningTitle, MessageBoxButton.OK);
                     }
                 }
             }

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Coding4Fun.Phone.Controls;
 using System.Text.RegularExpressions;
@@ -143,8 +142,8 @@ namespace SketchPad
         {
             InputPrompt input = new InputPrompt();
             input.Completed += new EventHandler<PopUpEventArgs<string, PopUpResult>>(input_Completed);
-            input.Title = AppResources.ColorHexTitle;
-            input.Message = AppResources.ColorHex;
+            input.Title = SketchPad.ColorHexTitle;
+            input.Message = SketchPad.ColorHex;
             input.IsCancelVisible = true;
             input.Value = color.R.ToString("X2")  + color.G.ToString("X2") + color.B.ToString("X2");
             input.Show();

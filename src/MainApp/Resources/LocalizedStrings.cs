@@ -1,4 +1,3 @@
-using Microsoft.Phone.Info;
 
 namespace SketchPad
 {

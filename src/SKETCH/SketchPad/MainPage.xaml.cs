@@ -12,7 +12,6 @@ using System.Windows.Media;
 using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Resources;
 
 namespace SketchPad
 {
