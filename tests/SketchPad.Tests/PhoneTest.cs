@@ -30,7 +30,12 @@ namespace SketchPad.Tests
                     store.DeleteFile("__ApplicationSettings");
                 }
             }
-            MediaLibrary.Folder = Directory.CreateTempSubdirectory().FullName;
+            MediaLibrary.Folder = Path.Combine(AppContext.BaseDirectory, "MediaLibrary");
+            if (Directory.Exists(MediaLibrary.Folder))
+            {
+                Directory.Delete(MediaLibrary.Folder, true);
+            }
+            Directory.CreateDirectory(MediaLibrary.Folder);
             MessageBox.Shown.Clear();
             MessageBox.Answers.Clear();
             Start("/MainPage.xaml");
