@@ -1,4 +1,3 @@
-
 namespace SketchPad
 {
     public class LocalizedStrings
