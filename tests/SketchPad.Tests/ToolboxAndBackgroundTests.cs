@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -5,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Coding4Fun.Phone.Controls;
 using Microsoft.Phone.Tasks;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace SketchPad.Tests
@@ -72,6 +74,27 @@ namespace SketchPad.Tests
             Assert.Same(preview, background.Source);
             Assert.Equal(90, ((CompositeTransform)background.RenderTransform).Rotation);
             Assert.Equal(90, App.angle);
+        }
+
+        [Fact]
+        public void PortraitPhotoAfterALandscapeOneIsNotTurnedAndSavesUpright()
+        {
+            foreach (var (width, height) in new[] { (200, 100), (100, 200) })
+            {
+                AppBar("Bg Color").PerformClick();
+                Find<Button>("fromGalleryButton").PerformClick();
+                PhotoChooserTask.Complete(new PhotoResult(TaskResult.OK, Photo(width, height, Colors.White)));
+                App.RootFrame.GoBack();
+            }
+            var background = Assert.IsType<Image>(DrawArea.Children.Last());
+            Assert.Equal(0, ((CompositeTransform)background.RenderTransform).Rotation);
+            Assert.Equal(0, App.angle);
+
+            AppBar("Save").PerformClick();
+            Find<TextBox>("saveImageFileName").Text = "tall";
+            Find<Button>("saveImageButton").PerformClick();
+            var saved = Decode(File.OpenRead(Path.Combine(MediaLibrary.Folder, "SavedPictures", "tall.jpg")));
+            Assert.Equal((480, 800), (saved.PixelWidth, saved.PixelHeight));
         }
 
         [Fact]

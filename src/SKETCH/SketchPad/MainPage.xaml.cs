@@ -163,7 +163,7 @@ namespace SketchPad
                 int height = 0;
                 int width = 0;
                 double scale = 0;
-                int angle = (Application.Current as App).angle;
+                int angle = 0;
                 double translateX = 0;
                 if ((Application.Current as App).bgImage.PixelWidth > (Application.Current as App).bgImage.PixelHeight)
                 {
