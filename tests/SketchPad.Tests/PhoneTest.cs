@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
+using Microsoft.Phone.Tasks;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
 
@@ -74,6 +75,22 @@ namespace SketchPad.Tests
                 DrawArea.RaiseMouseMove(point);
             }
             DrawArea.RaiseMouseLeftButtonUp(points[points.Length - 1]);
+        }
+
+        /// <summary>Save from the app bar under the name, in the default album and quality.</summary>
+        protected void Save(string name)
+        {
+            AppBar("Save").PerformClick();
+            Find<TextBox>("saveImageFileName").Text = name;
+            Find<Button>("saveImageButton").PerformClick();
+        }
+
+        /// <summary>Bg Color, then a white photo of that size from the gallery; SetBgColorPage stays on screen.</summary>
+        protected void ChoosePhoto(int width, int height)
+        {
+            AppBar("Bg Color").PerformClick();
+            Find<Button>("fromGalleryButton").PerformClick();
+            PhotoChooserTask.Complete(new PhotoResult(TaskResult.OK, Photo(width, height, Colors.White)));
         }
 
         /// <summary>A JPEG photo of one colour.</summary>

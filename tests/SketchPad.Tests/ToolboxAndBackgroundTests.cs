@@ -63,9 +63,7 @@ namespace SketchPad.Tests
         [Fact]
         public void LandscapePhotoIsPreviewedThenAddedTurned()
         {
-            AppBar("Bg Color").PerformClick();
-            Find<Button>("fromGalleryButton").PerformClick();
-            PhotoChooserTask.Complete(new PhotoResult(TaskResult.OK, Photo(200, 100, Colors.White)));
+            ChoosePhoto(200, 100);
             var preview = (BitmapImage)Find<Image>("previewImage").Source;
             Assert.Equal((200, 100), (preview.PixelWidth, preview.PixelHeight));
 
@@ -81,18 +79,14 @@ namespace SketchPad.Tests
         {
             foreach (var (width, height) in new[] { (200, 100), (100, 200) })
             {
-                AppBar("Bg Color").PerformClick();
-                Find<Button>("fromGalleryButton").PerformClick();
-                PhotoChooserTask.Complete(new PhotoResult(TaskResult.OK, Photo(width, height, Colors.White)));
+                ChoosePhoto(width, height);
                 App.RootFrame.GoBack();
             }
             var background = Assert.IsType<Image>(DrawArea.Children.Last());
             Assert.Equal(0, ((CompositeTransform)background.RenderTransform).Rotation);
             Assert.Equal(0, App.angle);
 
-            AppBar("Save").PerformClick();
-            Find<TextBox>("saveImageFileName").Text = "tall";
-            Find<Button>("saveImageButton").PerformClick();
+            Save("tall");
             var saved = Decode(File.OpenRead(Path.Combine(MediaLibrary.Folder, "SavedPictures", "tall.jpg")));
             Assert.Equal((480, 800), (saved.PixelWidth, saved.PixelHeight));
         }
