@@ -114,6 +114,8 @@ namespace SketchPad
                 {
                     int modangle = angle % 360;
                     if (modangle == 90) newbm.Pixels[y + (wb.PixelWidth - x - 1) * newbm.PixelWidth] = wb.Pixels[x + y * wb.PixelWidth];
+                    if (modangle == 180) newbm.Pixels[(wb.PixelWidth - x - 1) + (wb.PixelHeight - y - 1) * newbm.PixelWidth] = wb.Pixels[x + y * wb.PixelWidth];
+                    if (modangle == 270) newbm.Pixels[(wb.PixelHeight - y - 1) + x * newbm.PixelWidth] = wb.Pixels[x + y * wb.PixelWidth];
                     
                 }
             }

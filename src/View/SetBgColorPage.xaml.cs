@@ -31,6 +31,7 @@ namespace SketchPad
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             bgcolor = (System.Windows.Application.Current as App).bgcolor;
+            bmp = (System.Windows.Application.Current as App).bgImage;
             base.OnNavigatedTo(e);
         }
 

@@ -92,6 +92,19 @@ namespace SketchPad.Tests
         }
 
         [Fact]
+        public void LeavingTheBackgroundPageWithoutAChoiceKeepsThePhoto()
+        {
+            ChoosePhoto(100, 200);
+            App.RootFrame.GoBack();
+            var photo = App.bgImage;
+
+            AppBar("Bg Color").PerformClick();
+            App.RootFrame.GoBack();
+            Assert.Same(photo, App.bgImage);
+            Assert.Same(photo, ((Image)DrawArea.Children.Last()).Source);
+        }
+
+        [Fact]
         public void ChooserCancelledAtOnceShowsTheZuneMessage()
         {
             AppBar("Bg Color").PerformClick();
