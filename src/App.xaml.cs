@@ -81,7 +81,7 @@ namespace SketchPad
 
         /// <summary>
         /// Restore settings from previous run (or create them if 
-        /// Mibetia is launched for the first time)
+        /// SketchPad is launched for the first time)
         /// </summary>
         /// <param name="sender">Launch Event</param>
         /// <param name="e">Command Line Args.</param>

@@ -221,7 +221,7 @@ namespace SketchPad
         private void appLoaded(object sender, RoutedEventArgs e)
         {
             SystemTray.IsVisible = false;
-            applicationBarL18N();
+            applicationBarL10N();
 
             screenWidth = Application.Current.Host.Content.ActualWidth;
             screenHeight = Application.Current.Host.Content.ActualHeight;
@@ -377,7 +377,7 @@ namespace SketchPad
         /// <summary>
         /// Localizes the Application Bar items.
         /// </summary>
-        private void applicationBarL18N()
+        private void applicationBarL10N()
         {
             if (ApplicationBar != null)
             {

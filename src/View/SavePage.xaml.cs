@@ -39,7 +39,7 @@ namespace SketchPad
                     Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnabledGestures = enabledgestures;
                 };
     
-                imageQualitySlider.ValueChanged += imageQualitSlider_ValueChanged;
+                imageQualitySlider.ValueChanged += imageQualitySlider_ValueChanged;
 
                 saveImageFileName.SelectAll();
             };            
@@ -90,7 +90,7 @@ namespace SketchPad
             NavigationService.GoBack();
         }
 
-        private void imageQualitSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void imageQualitySlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             numericQuality.Text = String.Format("{0:0}", (int)imageQualitySlider.Value);
         }
@@ -137,8 +137,8 @@ namespace SketchPad
 
         private bool fileNameExtensionOK()
         {
-            int len = saveImageFileName.Text.LastIndexOf(".jpg");
-            return len >= 0 && len == saveImageFileName.Text.Length - 4;
+            int index = saveImageFileName.Text.LastIndexOf(".jpg");
+            return index >= 0 && index == saveImageFileName.Text.Length - 4;
         }
     }
 }

@@ -76,9 +76,9 @@ namespace SketchPad
                 if (PhoneApplicationService.Current.State.ContainsKey("captureStartTime"))
                 {
                     DateTime captureStart = (DateTime)PhoneApplicationService.Current.State["captureStartTime"];
-                    TimeSpan captureEnd = DateTime.Now - captureStart;
+                    TimeSpan captureDuration = DateTime.Now - captureStart;
 
-                    if (captureEnd < TimeSpan.FromSeconds(1))
+                    if (captureDuration < TimeSpan.FromSeconds(1))
                     {
                         System.Windows.MessageBox.Show(SketchPad.ZuneRunningText, SketchPad.ZuneRunningTitle, MessageBoxButton.OK);
                     }

@@ -155,11 +155,11 @@ namespace SketchPad
             {
                 if (Regex.Match(e.Result, "^[a-fA-F0-9]{6}$").Success)
                 {
-                    String CAPITAL = e.Result.ToUpper();
+                    String upperHex = e.Result.ToUpper();
 
-                    color.R = System.Convert.ToByte(CAPITAL.Substring(0,2), 16);
-                    color.G = System.Convert.ToByte(CAPITAL.Substring(2,2), 16);
-                    color.B = System.Convert.ToByte(CAPITAL.Substring(4,2), 16);
+                    color.R = System.Convert.ToByte(upperHex.Substring(0,2), 16);
+                    color.G = System.Convert.ToByte(upperHex.Substring(2,2), 16);
+                    color.B = System.Convert.ToByte(upperHex.Substring(4,2), 16);
                     picker.Color = color;
                 }
 
