@@ -176,10 +176,10 @@ namespace SketchPad
                     width = (Application.Current as App).bgImage.PixelHeight;
                     height = (Application.Current as App).bgImage.PixelWidth;
                 }
-                scale = (double)drawArea.ActualHeight / width;
+                scale = drawArea.ActualHeight / width;
                 if (scale*height<drawArea.ActualWidth)
                 {
-                    scale = (double)drawArea.ActualWidth / height;
+                    scale = drawArea.ActualWidth / height;
                 }
                 if (angle != 0)
                 {
@@ -346,7 +346,7 @@ namespace SketchPad
                 updateMinimap();
             }
             panHelperContainer.Visibility = zoomMode ? Visibility.Visible : Visibility.Collapsed;
-            modeButton.IconUri = zoomMode ? new Uri("Images/draw.png", UriKind.Relative) : new Uri("Images/zoom.png", UriKind.Relative); ;
+            modeButton.IconUri = zoomMode ? new Uri("Images/draw.png", UriKind.Relative) : new Uri("Images/zoom.png", UriKind.Relative);
             modeButton.Text = zoomMode ? SketchPad.AppBarButtonDraw : SketchPad.AppBarButtonZoomPan;
 
         }
