@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SketchPad.Tests
 {
-    /// <summary>Jobs 2 to 5 on MainPage: draw, undo and redo, clear, zoom and pan.</summary>
+    /// <summary>MainPage: draw, undo and redo, clear, zoom and pan.</summary>
     public class DrawingTests : PhoneTest
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SketchPad.Tests
 {
-    /// <summary>Job 11: the sketch kept across closing and deactivation.</summary>
+    /// <summary>The sketch kept across closing and deactivation.</summary>
     public class KeepTheSketchTests : PhoneTest
     {
         [Fact]

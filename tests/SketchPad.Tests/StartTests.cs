@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SketchPad.Tests
 {
-    /// <summary>Jobs 1 and 10: the start page with its app bar, the pages it opens, About.</summary>
+    /// <summary>The start page with its app bar, the pages it opens, About.</summary>
     public class StartTests : PhoneTest
     {
         [Fact]

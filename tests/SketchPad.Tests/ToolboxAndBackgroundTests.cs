@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SketchPad.Tests
 {
-    /// <summary>Jobs 6 and 7: the toolbox's brush, opacity and colour; the background colour or photo.</summary>
+    /// <summary>The toolbox's brush, opacity and colour; the background colour or photo.</summary>
     public class ToolboxAndBackgroundTests : PhoneTest
     {
         [Fact]
